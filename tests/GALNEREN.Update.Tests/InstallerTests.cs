@@ -34,6 +34,7 @@ namespace GALNEREN.Update.Tests
             Registry.LocalMachine.DeleteSubKeyTree(LssKey, false);
             File.Delete(Path.Combine(exeDir, "ProgramData.zip"));
             File.Delete(Path.Combine(exeDir, "ProgramFiles.zip"));
+            File.Delete(Path.Combine(Path.GetTempPath(), "ProgramData.zip"));
             Directory.Delete(installDir, true);
             if (Directory.Exists(dataDir))
                 Directory.Delete(dataDir, true);
