@@ -13,7 +13,6 @@ namespace GALNEREN.Update.Install
         private Label statusLabel = new Label { Dock = DockStyle.Top };
         private ProgressBar progressBar = new ProgressBar { Dock = DockStyle.Top };
         private Installer installer = new Installer();
-        private bool completed = false;
 
         public InstallForm()
         {
@@ -39,13 +38,12 @@ namespace GALNEREN.Update.Install
             {
                 progressBar.Style = ProgressBarStyle.Continuous;
                 progressBar.Value = e.ProgressPercentage;
-                completed = e.ProgressPercentage == 100;
             }
         }
 
         private void OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (!completed)
+            if (e.Cancelled || e.Error != null)
                 statusLabel.Text = "The update did not complete.";
         }
     }

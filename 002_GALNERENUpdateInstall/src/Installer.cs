@@ -78,7 +78,10 @@ namespace GALNEREN.Update.Install
                 CancelAsync();
 
             if (CancellationPending)
+            {
+                e.Cancel = true;
                 return;
+            }
 
             // Data Folder
             bool installData = true;
@@ -95,7 +98,10 @@ namespace GALNEREN.Update.Install
                 }
 
                 if (CancellationPending)
+                {
+                    e.Cancel = true;
                     return;
+                }
 
                 ReportProgress(-1, "Installing Support Files...");
 
@@ -104,7 +110,10 @@ namespace GALNEREN.Update.Install
             }
 
             if (CancellationPending)
+            {
+                e.Cancel = true;
                 return;
+            }
 
             // Test Folder
             bool installTest = false;
@@ -121,7 +130,10 @@ namespace GALNEREN.Update.Install
                 }
 
                 if (CancellationPending)
+                {
+                    e.Cancel = true;
                     return;
+                }
 
                 ReportProgress(-1, "Installing Testdata...");
                 // Extract and Install it, don't overwrite
@@ -129,7 +141,10 @@ namespace GALNEREN.Update.Install
             }
 
             if (CancellationPending)
+            {
+                e.Cancel = true;
                 return;
+            }
 
             // Program Folder
             bool installProgram = true;
@@ -146,7 +161,10 @@ namespace GALNEREN.Update.Install
                 }
 
                 if (CancellationPending)
+                {
+                    e.Cancel = true;
                     return;
+                }
 
                 ReportProgress(-1, "Installing Program...");
                 // Extract and Install it
@@ -154,7 +172,10 @@ namespace GALNEREN.Update.Install
             }
 
             if (CancellationPending)
+            {
+                e.Cancel = true;
                 return;
+            }
 
             // Done!
             ReportProgress(100, "Installation Complete");

@@ -95,13 +95,15 @@ namespace GALNEREN.Update.Tests
 
             Assert.Contains("0 Downloading Support Files...", reports);
             Assert.DoesNotContain(reports, report => report.Contains("Installing"));
+            Assert.Equal("Cancelled", reports.Last());
             Assert.Empty(Directory.GetFileSystemEntries(installDir));
             Assert.Null(Registry.GetValue(LssPath, "Version", null));
         }
 
         /// <summary>
         /// Runs the Installer to its end, its events raised in order as the form's thread gets
-        /// them, and gives the progress it reported, with the status text where there was one.
+        /// them, and gives the progress it reported, with the status text where there was one, and
+        /// "Cancelled" last when it reported its end as cancelled.
         /// </summary>
         private static List<string> RunInstaller()
         {
@@ -113,6 +115,8 @@ namespace GALNEREN.Update.Tests
             installer.RunWorkerCompleted += (sender, e) =>
             {
                 error = e.Error;
+                if (e.Cancelled)
+                    reports.Add("Cancelled");
                 done.Set();
             };
 
