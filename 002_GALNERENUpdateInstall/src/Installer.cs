@@ -11,6 +11,7 @@ namespace GALNEREN.Update.Install
     public class Installer : BackgroundWorker
     {
         private WebClient downloader = null;
+        private volatile bool downloadCompleted = false;
 
         public Installer()
         {
@@ -32,11 +33,12 @@ namespace GALNEREN.Update.Install
             // Register for the event that reports download progress updates.
             downloader.DownloadProgressChanged += new DownloadProgressChangedEventHandler(wc_DownloadProgressChanged);
             downloader.DownloadFileCompleted += new AsyncCompletedEventHandler(wc_DownloadFileCompleted);
+            downloadCompleted = false;
             try
             {
                 downloader.DownloadFileAsync(new Uri(url), path);
 
-                while (downloader.IsBusy)
+                while (!downloadCompleted)
                     Thread.Sleep(500);
             }
             catch (Exception)
@@ -58,6 +60,8 @@ namespace GALNEREN.Update.Install
         {
             if (e.Error != null || e.Cancelled)
                 CancelAsync();
+
+            downloadCompleted = true;
         }
 
         private void OnDoWork(object sender, DoWorkEventArgs e)
@@ -219,7 +223,11 @@ namespace GALNEREN.Update.Install
                     }
                 }
 
-                ProcessExtract(source, destination, folderPath);
+                // An archive or folder the Shell can't open stops the installation.
+                if (source == null || destination == null)
+                    CancelAsync();
+                else
+                    ProcessExtract(source, destination, folderPath);
             }));
 
             thThread.SetApartmentState(ApartmentState.STA);
