@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -15,6 +16,9 @@ namespace GALNEREN.Update.Client
         private bool isClosing = false;
         private Delegate _OpenUpdateForm;
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// d is invoked with no arguments on a left click, so it must be a delegate that takes no
         /// parameters; otherwise DynamicInvoke throws.
@@ -22,7 +26,10 @@ namespace GALNEREN.Update.Client
         public Balloon(Delegate d)
         {
             this.InitializeComponent();
-            imgClose.Source = Imaging.CreateBitmapSourceFromHBitmap(GALNEREN.Update.Client.Properties.Resources.Close.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            IntPtr hBitmap = GALNEREN.Update.Client.Properties.Resources.Close.GetHbitmap();
+            imgClose.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            // The BitmapSource holds its own copy of the pixels, so the GDI bitmap can go.
+            DeleteObject(hBitmap);
             imgMain.Source = GALNEREN.Update.Client.Properties.Resources.WINLSS.ToImageSource();
 
             Hardcodet.Wpf.TaskbarNotification.TaskbarIcon.AddBalloonClosingHandler(this, OnBalloonClosing);
