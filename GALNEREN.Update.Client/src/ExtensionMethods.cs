@@ -12,14 +12,14 @@ namespace GALNEREN.Update.Client
         public static void BeginInvoke(this Control control, Action action)
         {
             if (control.InvokeRequired)
-                control.BeginInvoke((Delegate)action);
+                control.BeginInvoke(action);
             else action();
         }
 
         public static void Invoke(this Control control, Action action)
         {
             if (control.InvokeRequired)
-                control.Invoke((Delegate)action);
+                control.Invoke(action);
             else action();
         }
     }
