@@ -20,10 +20,10 @@ namespace GALNEREN.Update.Client
         private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
-        /// d is invoked with no arguments on a left click, so it must be a delegate that takes no
-        /// parameters; otherwise DynamicInvoke throws.
+        /// openUpdateForm is invoked with no arguments on a left click, so it must be a delegate that
+        /// takes no parameters; otherwise DynamicInvoke throws.
         /// </summary>
-        public Balloon(Delegate d)
+        public Balloon(Delegate openUpdateForm)
         {
             this.InitializeComponent();
             IntPtr hBitmap = GALNEREN.Update.Client.Properties.Resources.Close.GetHbitmap();
@@ -33,7 +33,7 @@ namespace GALNEREN.Update.Client
             imgMain.Source = GALNEREN.Update.Client.Properties.Resources.WINLSS.ToImageSource();
 
             Hardcodet.Wpf.TaskbarNotification.TaskbarIcon.AddBalloonClosingHandler(this, OnBalloonClosing);
-            this._OpenUpdateForm = d;
+            this._OpenUpdateForm = openUpdateForm;
         }
 
         /// <summary>

@@ -191,7 +191,7 @@ namespace GALNEREN.Update.Install
 
         private void UnZip(string zipFile, string folderPath, bool overwrite)
         {
-            Thread thThread = new Thread(new ThreadStart(delegate ()
+            Thread extractThread = new Thread(new ThreadStart(delegate ()
             {
                 Shell32.Shell shellObj = new Shell32.Shell();
                 Shell32.Folder destination = shellObj.NameSpace(folderPath);
@@ -230,10 +230,10 @@ namespace GALNEREN.Update.Install
                     ProcessExtract(source, destination, folderPath);
             }));
 
-            thThread.SetApartmentState(ApartmentState.STA);
-            thThread.Start();
+            extractThread.SetApartmentState(ApartmentState.STA);
+            extractThread.Start();
 
-            while (thThread.IsAlive)
+            while (extractThread.IsAlive)
                 Thread.Sleep(500);
         }
     }
