@@ -20,7 +20,7 @@ namespace GALNEREN.Update.Client
             // Pipe messages are handed to this thread through a WinForms control made on it; reading
             // its Handle creates the window that BeginInvoke posts to.
             System.Windows.Forms.Control uiControl = new System.Windows.Forms.Control();
-            IntPtr uiHandle = uiControl.Handle;
+            _ = uiControl.Handle;
 
             ToolTip toolTip = new ToolTip();
             TaskbarIcon trayIcon = new TaskbarIcon

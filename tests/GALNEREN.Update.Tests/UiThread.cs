@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -20,7 +19,7 @@ namespace GALNEREN.Update.Tests
             Thread = new Thread(() =>
             {
                 control = new Control();
-                IntPtr handle = control.Handle;
+                _ = control.Handle;
                 ready.Set();
                 Application.Run();
             });
